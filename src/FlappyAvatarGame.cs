@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using System.IO;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Media;
 using System.Xml.Serialization;
 
@@ -244,6 +243,10 @@ namespace FlappyAvatar
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
             graphics.PreferMultiSampling = true;
+            graphics.PreparingDeviceSettings += delegate(object s, PreparingDeviceSettingsEventArgs e)
+            {
+                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4; //as many samples as the adapter has
+            };
 
             Components.Add(new GamerServicesComponent(this));
 

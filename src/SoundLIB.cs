@@ -37,6 +37,7 @@ namespace FlappyAvatar
         //will need to call any time we need a sound.
         public void PlaySound(String CueName)
         {
+            audioEngine.Update(); //Marks the cues that have ended as stopped, freeing their slots
             for(int i = 0; i < SoundCue.Length; i++)
             {
                 if (SoundCue[i] == null) //If the slot is empty
