@@ -940,6 +940,7 @@ namespace FlappyAvatar
 
                                     if (hsc_ != null)
                                     {
+                                        Components.Remove(TextManager.Global); //XNA's Dispose took a component out of the game, MonoGame's does not
                                         TextManager.Global.Dispose();
                                         hsc_.Dispose();
                                         Components.Add(new TextManager(this));

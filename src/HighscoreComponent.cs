@@ -64,6 +64,8 @@ namespace FlappyAvatar
 
         public void SetNewScore(PlayerIndex player, int score, string message)
         {
+            if (score <= 0)
+                return; //nothing scored is no highscore
             Highscore highscore = new Highscore();
             highscore.Gamer = NameFromPlayer(player);
             highscore.Score = score;
@@ -111,7 +113,7 @@ namespace FlappyAvatar
 
         protected override void Dispose(bool disposing)
         {
-            Game.Components.Remove(this);
+            Game.Components.Remove(this); //as XNA's components did
             base.Dispose(disposing);
         }
 

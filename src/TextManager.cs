@@ -55,7 +55,7 @@ namespace FlappyAvatar
                             CalculateLines(t);
 
                         Vector2 pos = t.Pos;
-                        if ((FlappyAvatarGame.canViewGlobalScores == false && texts_[texts_.Count - 1].lines_[0] == "Local highscores") || FlappyAvatarGame.canViewGlobalScores == true)
+                        if ((FlappyAvatarGame.canViewGlobalScores == false && texts_[0].lines_[0] == "Local highscores") || FlappyAvatarGame.canViewGlobalScores == true)
                         {
                             foreach (string line_ in t.lines_) {
                                 if (i > 0)
@@ -107,14 +107,14 @@ namespace FlappyAvatar
                     {
                         spriteBatch.Draw(FlappyAvatarGame.cantViewHighscores, new Vector2(GraphicsDevice.Viewport.Width / 2, GraphicsDevice.Viewport.Height / 2 + 64), new Rectangle(0, 0, 420, 250), Color.White, 0f, new Vector2(210, 125), 1f, SpriteEffects.None, 0);
                     }
-                    else if(texts_.Count > 0 && texts_[texts_.Count-1].lines_[0] == "Global highscores")
+                    else if(texts_.Count > 0 && texts_[0].lines_[0] == "Global highscores")
                     { 
                     spriteBatch.Draw(FlappyAvatarGame.cantViewHighscores, new Vector2(GraphicsDevice.Viewport.Width / 2, GraphicsDevice.Viewport.Height / 2 + 64), new Rectangle(0, 0, 420, 250), Color.White, 0f, new Vector2(210, 125), 1f, SpriteEffects.None, 0);
                     }
                 }
                 if (texts_.Count > 0) { 
-                spriteBatch.DrawString(texts_[texts_.Count - 1].Font, texts_[texts_.Count - 1].lines_[0], new Vector2(835, 212) - new Vector2(2, -2), Color.Black);
-                spriteBatch.DrawString(texts_[texts_.Count - 1].Font, texts_[texts_.Count - 1].lines_[0], new Vector2(835, 212), Color.Yellow);
+                spriteBatch.DrawString(texts_[0].Font, texts_[0].lines_[0], new Vector2(835, 212) - new Vector2(2, -2), Color.Black);
+                spriteBatch.DrawString(texts_[0].Font, texts_[0].lines_[0], new Vector2(835, 212), Color.Yellow);
                 }
                 spriteBatch.End();
                 
