@@ -20,17 +20,11 @@ namespace FlappyAvatar
         public float crashScale = 1;
         public Vector2 crashLocation;
         public Vector2 position = new Vector2(0, 0);
-        public Vector2 _projectedPosition;
-        public Vector2 projectedPosition
+        public Vector2 projectedPosition;
+        public Rectangle collisionRectangle //where the camera draws the avatar: its column, at its screen height
         {
-            get { return _projectedPosition; }
-            set
-            {
-                _projectedPosition = value;
-                collisionRectangle = new Rectangle(510, (int)_projectedPosition.Y - 32, 140, 64); // the column the camera draws the avatar in
-            }
+            get { return new Rectangle(510, (int)(720 - height * 80) - 32, 140, 64); }
         }
-        public Rectangle collisionRectangle = new Rectangle();
 
         //Avatar
         public IAvatarAnimation[] animations;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -89,6 +90,12 @@ namespace FlappyAvatar.Tests
                     string.Format("game run {0} of {1} failed (exit {2}):\n{3}\n{4}", playCount, test,
                         exited ? process.ExitCode.ToString() : "timeout", output.Result, error.Result));
             }
+        }
+
+        public static void AssertColor(Color expected, Color actual)
+        {
+            Assert.True(Math.Abs(expected.R - actual.R) <= 2 && Math.Abs(expected.G - actual.G) <= 2 && Math.Abs(expected.B - actual.B) <= 2,
+                "expected " + expected + ", saw " + actual);
         }
 
         /// <summary>The storage folder of the test being run (the child's own).</summary>
@@ -236,7 +243,8 @@ namespace FlappyAvatar.Tests
         {
             SDL_JoystickSetVirtualAxis(pads[pad], 0, (short)(x * 32767));
             SDL_JoystickSetVirtualAxis(pads[pad], 1, (short)(-y * 32767));
-            Until(() => GamePad.GetState((PlayerIndex)pad).ThumbSticks.Left.Y * y >= 0 && Math.Sign(GamePad.GetState((PlayerIndex)pad).ThumbSticks.Left.Y) == Math.Sign(y), "the stick", 120);
+            Until(() => Math.Sign(GamePad.GetState((PlayerIndex)pad).ThumbSticks.Left.X) == Math.Sign(x) &&
+                Math.Sign(GamePad.GetState((PlayerIndex)pad).ThumbSticks.Left.Y) == Math.Sign(y), "the stick", 120);
         }
 
         /// <summary>What the player sees: the back buffer of the next frame drawn.</summary>
@@ -259,9 +267,30 @@ namespace FlappyAvatar.Tests
             return (T)type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(owner is Type ? null : owner);
         }
 
-        public dynamic Player(int index)
+        internal List<Player> Players
         {
-            return ((System.Collections.IList)Field<object>(typeof(FlappyAvatarGame), "players"))[index];
+            get { return Field<List<Player>>(typeof(FlappyAvatarGame), "players"); }
+        }
+
+        internal List<Pipe> Pipes
+        {
+            get { return Field<List<Pipe>>(TheGame, "pipes"); }
+        }
+
+        /// <summary>Flaps a player through the middle of each gap ahead until his score reaches the given points.</summary>
+        public void FlyTo(int points, int player = 0, int pad = 0)
+        {
+            Until(() =>
+            {
+                Player p = Players[player];
+                Pipe top = Pipes.Find(pipe => pipe.onTop && pipe.position.X + 128 > 510);
+                Pipe bottom = Pipes.Find(pipe => !pipe.onTop && pipe.position.X + 128 > 510);
+                float target = top == null ? 360 : (top.length + 720 - bottom.length) / 2;
+                if (!p.crashed && p.projectedPosition.Y > target + 20 && p.height >= p.destHeight)
+                    Press(Buttons.A, pad);
+                return p.score >= points || p.crashed;
+            }, points + " points", 60 * 60);
+            Assert.False(Players[player].crashed, "crashed at " + Players[player].score + " points");
         }
 
         public FlappyAvatarGame.gameState State
