@@ -98,6 +98,12 @@ namespace FlappyAvatar.Tests
                 "expected " + expected + ", saw " + actual);
         }
 
+        /// <summary>The colour a see-through screen placeholder of the given colour shows over the background.</summary>
+        public static Color OverBackground(int r, int g, int b)
+        {
+            return new Color(r * 170 / 255 + 112 * 85 / 255, g * 170 / 255 + 197 * 85 / 255, b * 170 / 255 + 206 * 85 / 255);
+        }
+
         /// <summary>The storage folder of the test being run (the child's own).</summary>
         public static string StorageFolder
         {
@@ -126,6 +132,7 @@ namespace FlappyAvatar.Tests
         bool finished;
         bool captureRequested;
         Color[] screen;
+        static readonly StringWriter printed = new StringWriter();
 
         public FlappyAvatarGame TheGame { get; private set; }
         public int Frame { get; private set; }
@@ -142,11 +149,15 @@ namespace FlappyAvatar.Tests
 
         internal static int Run(Action<GameDriver> script, int pads)
         {
+            TextWriter console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(printed));
             using (FlappyAvatarGame game = new FlappyAvatarGame())
             {
                 GameDriver driver = new GameDriver(game, script, pads);
                 game.Components.Add(driver);
                 game.Run();
+                Console.SetOut(console);
+                Console.Write(printed);
                 if (driver.failure != null)
                 {
                     Console.Error.WriteLine(driver.failure);
@@ -277,20 +288,35 @@ namespace FlappyAvatar.Tests
             get { return Field<List<Pipe>>(TheGame, "pipes"); }
         }
 
-        /// <summary>Flaps a player through the middle of each gap ahead until his score reaches the given points.</summary>
-        public void FlyTo(int points, int player = 0, int pad = 0)
+        /// <summary>Flaps the players (each with his own pad) through the middle of each gap ahead until their scores reach the given points.</summary>
+        public void FlyTo(int points, params int[] players)
         {
+            if (players.Length == 0)
+                players = new[] { 0 };
             Until(() =>
             {
-                Player p = Players[player];
-                Pipe top = Pipes.Find(pipe => pipe.onTop && pipe.position.X + 128 > 510);
-                Pipe bottom = Pipes.Find(pipe => !pipe.onTop && pipe.position.X + 128 > 510);
-                float target = top == null ? 360 : (top.length + 720 - bottom.length) / 2;
-                if (!p.crashed && p.projectedPosition.Y > target + 20 && p.height >= p.destHeight)
-                    Press(Buttons.A, pad);
-                return p.score >= points || p.crashed;
+                List<int> flapping = new List<int>(players).FindAll(i =>
+                {
+                    Player p = Players[i];
+                    Pipe top = Pipes.Find(pipe => pipe.onTop && pipe.position.X + 128 > 510);
+                    Pipe bottom = Pipes.Find(pipe => !pipe.onTop && pipe.position.X + 128 > 510);
+                    float target = top == null ? 360 : (top.length + 720 - bottom.length) / 2;
+                    return !p.crashed && p.projectedPosition.Y > target + 20 && p.height >= p.destHeight;
+                });
+                foreach (bool down in new[] { true, false })
+                {
+                    flapping.ForEach(i => SDL_JoystickSetVirtualButton(pads[i], 0, (byte)(down ? 1 : 0)));
+                    Until(() => flapping.TrueForAll(i => GamePad.GetState((PlayerIndex)i).IsButtonDown(Buttons.A) == down), "flaps", 120);
+                }
+                return Array.TrueForAll(players, i => Players[i].score >= points || Players[i].crashed);
             }, points + " points", 60 * 60);
-            Assert.False(Players[player].crashed, "crashed at " + Players[player].score + " points");
+            Array.ForEach(players, i => Assert.False(Players[i].crashed, "player " + i + " crashed at " + Players[i].score + " points"));
+        }
+
+        /// <summary>What the game printed on the console so far.</summary>
+        public string Printed
+        {
+            get { return printed.ToString(); }
         }
 
         public FlappyAvatarGame.gameState State
