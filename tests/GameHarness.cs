@@ -130,7 +130,8 @@ namespace FlappyAvatar.Tests
         Thread thread;
         Exception failure;
         bool finished;
-        bool captureRequested;
+        int drawsToCapture;
+        bool updated;
         Color[] screen;
         static readonly StringWriter printed = new StringWriter();
 
@@ -170,6 +171,7 @@ namespace FlappyAvatar.Tests
         public override void Update(GameTime gameTime)
         {
             Frame++;
+            updated = true;
             if (pads == null)
             {
                 pads = new IntPtr[padCount];
@@ -189,12 +191,12 @@ namespace FlappyAvatar.Tests
 
         public override void Draw(GameTime gameTime)
         {
-            if (captureRequested)
+            if (drawsToCapture > 0 && updated && --drawsToCapture == 0) //not a draw the game makes inside its own update
             {
                 screen = new Color[GraphicsDevice.PresentationParameters.BackBufferWidth * GraphicsDevice.PresentationParameters.BackBufferHeight];
                 GraphicsDevice.GetBackBufferData(screen);
-                captureRequested = false;
             }
+            updated = false;
         }
 
         void RunScript()
@@ -261,8 +263,8 @@ namespace FlappyAvatar.Tests
         /// <summary>What the player sees: the back buffer of the next frame drawn.</summary>
         public Color[] Screen()
         {
-            captureRequested = true;
-            Until(() => !captureRequested, "a drawn frame", 120);
+            drawsToCapture = 2; //the multisampled back buffer reads back what the draw before showed
+            Until(() => drawsToCapture == 0, "a drawn frame", 120);
             return screen;
         }
 
