@@ -196,5 +196,17 @@ namespace FlappyAvatar.Tests
                 Assert.Equal(TimeSpan.Zero, g.Players[0].animations[(int)AnimationType.Fly].CurrentPosition);
             });
         }
+
+        [Fact]
+        public void FromTwentyPointsTheNewPipesMove()
+        {
+            Play(g =>
+            {
+                StartRound(g);
+                g.Players[0].score = 20;
+                g.FlyTo(24);
+                Assert.True(g.Pipes.FindAll(p => p.moving).Count >= 2, "a new pair moves");
+            }, beforeStart: Guide.Purchase);
+        }
     }
 }
