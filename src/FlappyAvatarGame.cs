@@ -245,7 +245,7 @@ namespace FlappyAvatar
             graphics.PreferMultiSampling = true;
             graphics.PreparingDeviceSettings += delegate(object s, PreparingDeviceSettingsEventArgs e)
             {
-                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4; //as many samples as the adapter has
+                e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4; //XNA took what the adapter has; the 32 MonoGame asks for fails
             };
 
             Components.Add(new GamerServicesComponent(this));

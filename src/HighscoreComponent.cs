@@ -32,8 +32,6 @@ namespace FlappyAvatar
     {
         public static HighscoreComponent Global;
 
-        const string HighscoresFilename = "highscores.lst";
-
         StorageDevice device;
         readonly string gameName;
         List<Highscore> scores = new List<Highscore>();
@@ -129,6 +127,11 @@ namespace FlappyAvatar
             int count = Math.Min(from.Count, to.Length);
             from.CopyTo(0, to, 0, count);
             return count;
+        }
+
+        string HighscoresFilename
+        {
+            get { return ((FlappyAvatarGame)Game).HighScoresFilename; }
         }
 
         void ReadFile()

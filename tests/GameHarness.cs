@@ -326,6 +326,15 @@ namespace FlappyAvatar.Tests
             get { return FlappyAvatarGame.currentGameState; }
         }
 
+        /// <summary>From the main menu or the game-over screen, A and A on the get-ready screen start a round.</summary>
+        public void StartRound()
+        {
+            Press(Buttons.A);
+            Until(() => State == FlappyAvatarGame.gameState.getreadyMenu, "the get-ready screen");
+            Press(Buttons.A);
+            Until(() => State == FlappyAvatarGame.gameState.ingame, "the round");
+        }
+
         /// <summary>Waits through the intro, then picks the first pad as player one and waits for the main menu to take input.</summary>
         public void ToMainMenu()
         {

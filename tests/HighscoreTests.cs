@@ -16,10 +16,7 @@ namespace FlappyAvatar.Tests
         static void RoundScoring(GameDriver g, int score)
         {
             g.Until(() => g.State == FlappyAvatarGame.gameState.mainMenu || g.State == FlappyAvatarGame.gameState.gameoverMenu, "a screen to start from");
-            g.Press(Buttons.A);
-            g.Until(() => g.State == FlappyAvatarGame.gameState.getreadyMenu, "the get-ready screen");
-            g.Press(Buttons.A);
-            g.Until(() => g.State == FlappyAvatarGame.gameState.ingame, "the round");
+            g.StartRound();
             g.Players[0].score = score;
             g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
             g.Until(() => FlappyAvatarGame.ScoreSaved && !FlappyAvatarGame.ScoreLoadRequested, "the score to be saved");

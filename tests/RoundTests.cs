@@ -14,10 +14,7 @@ namespace FlappyAvatar.Tests
         static void StartRound(GameDriver g)
         {
             g.ToMainMenu();
-            g.Press(Buttons.A);
-            g.Until(() => g.State == FlappyAvatarGame.gameState.getreadyMenu, "the get-ready screen");
-            g.Press(Buttons.A);
-            g.Until(() => g.State == FlappyAvatarGame.gameState.ingame, "the round");
+            g.StartRound();
         }
 
         [Fact]
@@ -57,18 +54,13 @@ namespace FlappyAvatar.Tests
             });
         }
 
-        static void CrashAtGameOver(GameDriver g)
-        {
-            g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
-        }
-
         [Fact]
         public void GameOverMedalFollowsTheScore()
         {
             Play(g =>
             {
                 StartRound(g);
-                CrashAtGameOver(g);
+                g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
                 var medals = new[] { (9, new Color(128, 128, 128)), (10, new Color(205, 127, 50)), (49, new Color(205, 127, 50)),
                     (50, new Color(192, 192, 192)), (100, new Color(255, 215, 0)) };
                 foreach (var (score, medal) in medals)
@@ -87,12 +79,12 @@ namespace FlappyAvatar.Tests
             Play(g =>
             {
                 StartRound(g);
-                CrashAtGameOver(g);
+                g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
                 g.Press(Buttons.A);
                 Assert.Equal(FlappyAvatarGame.gameState.getreadyMenu, g.State);
                 Assert.Equal(5, g.Players[0].height);
                 g.Press(Buttons.A);
-                CrashAtGameOver(g);
+                g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
                 g.Press(Buttons.B);
                 Assert.Equal(FlappyAvatarGame.gameState.sellScreen, g.State);
             });

@@ -92,9 +92,7 @@ namespace FlappyAvatar.Tests
             Play(g =>
             {
                 g.ToMainMenu();
-                g.Press(Buttons.A);
-                g.Until(() => g.State == FlappyAvatarGame.gameState.getreadyMenu, "the get-ready screen");
-                g.Press(Buttons.A);
+                g.StartRound();
                 g.FlyTo(1);
                 g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
                 g.Until(() => !FlappyAvatarGame.LocalScoreSaveRequested && FlappyAvatarGame.ScoreSaved, "the best to be saved");
@@ -105,9 +103,7 @@ namespace FlappyAvatar.Tests
             {
                 g.ToMainMenu();
                 Assert.Equal(1, g.Players[0].best);
-                g.Press(Buttons.A);
-                g.Until(() => g.State == FlappyAvatarGame.gameState.getreadyMenu, "the get-ready screen");
-                g.Press(Buttons.A);
+                g.StartRound();
                 g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
                 g.Frames(2);
                 Assert.Equal(1, g.Players[0].best);
