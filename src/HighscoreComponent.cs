@@ -98,8 +98,7 @@ namespace FlappyAvatar
             {
                 ReadFile();
                 HasReadFile = true;
-                if (HighscoresChanged != null)
-                    HighscoresChanged(this, scores.Count > 0 ? scores[0] : null);
+                Notify();
             }
             if (SaveSoon)
             {
@@ -118,6 +117,11 @@ namespace FlappyAvatar
         void Changed()
         {
             SaveSoon = true;
+            Notify();
+        }
+
+        void Notify()
+        {
             if (HighscoresChanged != null)
                 HighscoresChanged(this, scores.Count > 0 ? scores[0] : null);
         }
