@@ -154,6 +154,7 @@ namespace FlappyAvatar.Tests
             Console.SetOut(TextWriter.Synchronized(printed));
             using (FlappyAvatarGame game = new FlappyAvatarGame())
             {
+                game.MaxElapsedTime = game.TargetElapsedTime; //one update a frame, each after the pads are read: a late frame slows the game, it does not skip input
                 GameDriver driver = new GameDriver(game, script, pads);
                 game.Components.Add(driver);
                 game.Run();

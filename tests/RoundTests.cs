@@ -61,6 +61,7 @@ namespace FlappyAvatar.Tests
             {
                 StartRound(g);
                 g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
+                g.Frames(2);
                 var medals = new[] { (9, new Color(128, 128, 128)), (10, new Color(205, 127, 50)), (49, new Color(205, 127, 50)),
                     (50, new Color(192, 192, 192)), (100, new Color(255, 215, 0)) };
                 foreach (var (score, medal) in medals)
@@ -165,6 +166,7 @@ namespace FlappyAvatar.Tests
                 Assert.Equal(1, g.Players[0].score);
                 Assert.Equal(1, g.Players[1].score);
                 g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
+                g.Frames(2);
                 AssertColor(new Color(75 * 170 / 255, 0, 130 * 170 / 255), g.Pixel(20, 20));
                 g.Until(() => !FlappyAvatarGame.LocalScoreSaveRequested && !FlappyAvatarGame.ScoreSaveRequested, "the scores to be saved");
                 Assert.True(File.Exists(Path.Combine(StorageFolder, "FlappyAvatar Local Scores", "Score_Player1.save")));
@@ -196,7 +198,7 @@ namespace FlappyAvatar.Tests
             {
                 StartRound(g);
                 g.Players[0].score = 20;
-                g.FlyTo(24);
+                g.FlyTo(23); //the first pair leaves the screen before the third is reached, and a new pair comes in
                 Assert.True(g.Pipes.FindAll(p => p.moving).Count >= 2, "a new pair moves");
             }, beforeStart: Guide.Purchase);
         }
