@@ -61,12 +61,12 @@ namespace FlappyAvatar.Tests
             {
                 StartRound(g);
                 g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
-                g.Frames(2);
                 var medals = new[] { (9, new Color(128, 128, 128)), (10, new Color(205, 127, 50)), (49, new Color(205, 127, 50)),
                     (50, new Color(192, 192, 192)), (100, new Color(255, 215, 0)) };
                 foreach (var (score, medal) in medals)
                 {
                     g.Players[0].score = score;
+                    g.Frames(2); //the new best is saved first, behind the loading screen
                     AssertColor(medal, g.Pixel(290, 420));
                 }
                 Assert.True(g.Players[0].newBest);
@@ -166,7 +166,7 @@ namespace FlappyAvatar.Tests
                 Assert.Equal(1, g.Players[0].score);
                 Assert.Equal(1, g.Players[1].score);
                 g.Until(() => g.State == FlappyAvatarGame.gameState.gameoverMenu, "game over");
-                g.Frames(2);
+                g.Frames(2); //the scores are saved first, behind the loading screen
                 AssertColor(new Color(75 * 170 / 255, 0, 130 * 170 / 255), g.Pixel(20, 20));
                 g.Until(() => !FlappyAvatarGame.LocalScoreSaveRequested && !FlappyAvatarGame.ScoreSaveRequested, "the scores to be saved");
                 Assert.True(File.Exists(Path.Combine(StorageFolder, "FlappyAvatar Local Scores", "Score_Player1.save")));
