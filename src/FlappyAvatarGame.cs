@@ -296,7 +296,7 @@ namespace FlappyAvatar
                 else
                 {
                     playerName[(int)controllingPlayer[0]] = String.Format("Player{0}", (int)e.Gamer.PlayerIndex + 1);
-                    LoadRandomAvatar((int)controllingPlayer[0]);
+                    LoadRandomAvatar(0);
                 }
             }
             if (e.Gamer.PlayerIndex == controllingPlayer[1]) //If the player is equal to the signed in gamer
@@ -310,7 +310,7 @@ namespace FlappyAvatar
                 else
                 {
                     playerName[(int)controllingPlayer[1]] = String.Format("Player{0}", (int)e.Gamer.PlayerIndex + 1);
-                    LoadRandomAvatar((int)controllingPlayer[1]);
+                    LoadRandomAvatar(1);
                 }
             }
 
@@ -844,7 +844,7 @@ namespace FlappyAvatar
                         }
                 }
 
-                if (LocalScoreLoadRequested && storageOpen)
+                if (LocalScoreLoadRequested && storageOpen && !SettingsLoadRequested) //the settings request shares asyncResult
                 {
                     LocalScoreFilename = String.Format("Score_{0}.save", playerName[(int)controllingPlayer[0]]);
 
@@ -969,7 +969,7 @@ namespace FlappyAvatar
             }
             catch (Exception)
             {
-
+                asyncResult = null; //a failed request is begun anew
             }
 
 
@@ -1475,9 +1475,9 @@ namespace FlappyAvatar
                         currentGameState = gameState.highscoreMenu;
                     }
                     if (currentGamePadState[0].Buttons.B == ButtonState.Pressed &&
-                        lastGamePadState[(int)(controllingPlayer[0])].Buttons.B == ButtonState.Released ||
+                        lastGamePadState[0].Buttons.B == ButtonState.Released ||
                         currentGamePadState[0].Buttons.Back == ButtonState.Pressed &&
-                        lastGamePadState[(int)(controllingPlayer[0])].Buttons.Back == ButtonState.Released)
+                        lastGamePadState[0].Buttons.Back == ButtonState.Released)
                     {
                         if (SoundON)
                             Sounds.PlaySound("ButtonClick");
@@ -1520,6 +1520,7 @@ namespace FlappyAvatar
             }
             else
             {
+                hsc_.HighscoresChanged -= new HighscoresChanged(hsc_HighscoresChanged);
                 hsc_.HighscoresChanged += new HighscoresChanged(hsc_HighscoresChanged);//This event catches us when we receive new highscores! :D!
             }
         }
@@ -1610,7 +1611,7 @@ namespace FlappyAvatar
 
             for(int i = 0; i < 4; i++)
             {
-                lastGamePadState[i] = currentGamePadState[i];
+                previousGamepadState[i] = currentGamepadState[i];
                 currentGamepadState[i] = GamePad.GetState((PlayerIndex)i); //We just change ONE player's name. not 2.
                 if (currentGamepadState[i].Buttons.A == ButtonState.Pressed)
                 {
@@ -1930,7 +1931,7 @@ namespace FlappyAvatar
 
             for (int i = 0; i < 4; i++)
             {
-                lastGamePadState[i] = currentGamePadState[i];
+                previousGamepadState[i] = currentGamepadState[i];
                 currentGamepadState[i] = GamePad.GetState((PlayerIndex)i); //We just change ONE player's name. not 2.
                 if (i == (int)controllingPlayer[0])
                 { //P1
@@ -3415,8 +3416,9 @@ namespace FlappyAvatar
                 {
                     // If exception is called we need to Dispose the 
                     // Stream Object 
-                    stream.Close();
-                    data = new SettingsData();
+                    if (stream != null)
+                        stream.Close();
+                    data = new SettingsData() { SoundVolume = 10, MusicVolume = 5 };
                 }
 
 
@@ -3473,7 +3475,8 @@ namespace FlappyAvatar
                 {
                     // If exception is called we need to Dispose the 
                     // Stream Object 
-                    stream.Close();
+                    if (stream != null)
+                        stream.Close();
                     data = new LocalScoreData();
                 }
 

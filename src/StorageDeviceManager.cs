@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
 
 namespace FlappyAvatar
@@ -22,6 +23,7 @@ namespace FlappyAvatar
     public class StorageDeviceManager : GameComponent
     {
         bool promptRequested = false;
+        IAsyncResult selectorResult;
 
         public StorageDevice Device { get; private set; }
 
@@ -47,10 +49,16 @@ namespace FlappyAvatar
                 Respond(DeviceDisconnected);
             }
 
-            if (promptRequested)
+            if (promptRequested && !Guide.IsVisible) //the selector is the Guide: it can't open over itself
             {
                 promptRequested = false;
-                Device = StorageDevice.EndShowSelector(StorageDevice.BeginShowSelector(null, null));
+                selectorResult = StorageDevice.BeginShowSelector(null, null);
+            }
+
+            if (selectorResult != null && selectorResult.IsCompleted) //the player has chosen
+            {
+                Device = StorageDevice.EndShowSelector(selectorResult);
+                selectorResult = null;
                 if (Device == null)
                     Respond(DeviceSelectorCanceled);
                 else if (DeviceSelected != null)
