@@ -2677,7 +2677,7 @@ namespace FlappyAvatar
                             if (SoundON)
                                 Sounds.PlaySound("Flap");
                             players[0].destHeight = players[0].height + boost;
-                            players[0].destHeight = MathHelper.Clamp(players[0].destHeight, 1, 8);
+                            players[0].destHeight = MathHelper.Clamp(players[0].destHeight, MinHeight, MaxHeight);
 
                             newPos.X = 0;
                             newPos.Y = players[0].position.Y;
@@ -2763,7 +2763,7 @@ namespace FlappyAvatar
                         if (SoundON)
                             Sounds.PlaySound("Flap");
                         players[1].destHeight = players[1].height + boost;
-                        players[1].destHeight = MathHelper.Clamp(players[1].destHeight, 1, 8);
+                        players[1].destHeight = MathHelper.Clamp(players[1].destHeight, MinHeight, MaxHeight);
 
                         newPos.X = 0;
                         newPos.Y = players[1].position.Y;
